@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using RalvoRo.CommonUI;
-using Labrood.InputSystem;
 using RalvoRo.VLabPlayerUI;
 using UnityEngine;
 using RalvoRo.UI2;

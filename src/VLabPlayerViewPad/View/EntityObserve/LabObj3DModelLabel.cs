@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using RalvoRo.CommonUI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace RalvoRo.VLabPlayerViewPad.EntityObserve

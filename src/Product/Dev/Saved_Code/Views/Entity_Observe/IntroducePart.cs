@@ -129,7 +129,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
             unfoldPos.anchoredPosition = new Vector2(unfoldPos.anchoredPosition.x, posY);
         }
 
-        protected void SetViewModel(EquipIntroBaseViewModel vm)
+        public new void SetViewModel(EquipIntroBaseViewModel vm)
         {
             _viewModel = vm;
             (_viewModel as EquipIntroIntroducePartVM).RegistContentPosJump(JumpTo);
