@@ -33,12 +33,10 @@ namespace RalvoRo.CommonUI
     public class VLabWndAttribute : Attribute
     {
         public WndGroupType GroupType { get; }
-        public WndModelType ModelType { get; }
 
         public VLabWndAttribute(WndGroupType groupType, WndModelType modelType)
         {
             GroupType = groupType;
-            ModelType = modelType;
         }
     }
 

@@ -21,8 +21,7 @@ namespace RalvoRo.CommonUI
             }
             int width, height;
             ReadImageSize(File.ReadAllBytes(path), out width, out height);
-            var texture = new Texture2D(width, height);
-            img.sprite = Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
+            img.sprite = new Sprite { texture = new Texture2D(width, height) };
             callback?.Invoke(img);
         }
 

@@ -10,7 +10,7 @@ namespace RalvoRo.CommonUI
         /// <summary>The UI language is written right to left.</summary>
         public bool IsArabic { get; set; }
 
-        /// <summary>Whether the lab objects' own UI (labels over the objects) is shown.</summary>
+        /// <summary>The lab objects' own UI (labels over the objects) is shown.</summary>
         public bool IsLabObjectUIShown { get; private set; } = true;
 
         /// <summary>The view type of the window the user works in.</summary>

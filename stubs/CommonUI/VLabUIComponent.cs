@@ -30,14 +30,14 @@ namespace RalvoRo.CommonUI
         {
             var component = new GameObject("VLabUIRoot").AddComponent<VLabUIComponent>();
 
-            var root = new GameObject("WndRoot", typeof(RectTransform)).GetComponent<RectTransform>();
+            var root = (RectTransform)new GameObject("WndRoot", true).transform;
             root.SetParent(component.transform, false);
             root.sizeDelta = new Vector2(1920, 1080);
             root.localScale = Vector3.one * 0.01f;
             root.position = new Vector3(9.6f, 5.4f, 0);
             foreach (WndGroupType group in Enum.GetValues(typeof(WndGroupType)))
             {
-                var groupRoot = new GameObject(group.ToString(), typeof(RectTransform)).GetComponent<RectTransform>();
+                var groupRoot = (RectTransform)new GameObject(group.ToString(), true).transform;
                 groupRoot.SetParent(root, false);
                 groupRoot.anchorMin = Vector2.zero;
                 groupRoot.anchorMax = Vector2.one;
@@ -48,7 +48,7 @@ namespace RalvoRo.CommonUI
             // field of view 60: at 5.4 / tan(30°) in front the camera sees the root's 1080 pixels (10.8 units) high
             var camera = new GameObject("UICamera").AddComponent<Camera>();
             camera.transform.SetParent(component.transform, false);
-            camera.transform.position = new Vector3(9.6f, 5.4f, -5.4f / Mathf.Tan(30 * Mathf.Deg2Rad));
+            camera.transform.position = new Vector3(9.6f, 5.4f, -5.4f / MathF.Tan(MathF.PI / 6));
             component.UICamera = camera;
             return component;
         }

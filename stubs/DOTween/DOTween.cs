@@ -16,7 +16,7 @@ namespace DG.Tweening
         internal Action<float> apply;
 
         /// <summary>Stops the tween where it is; onComplete is not called.</summary>
-        public void Kill(bool complete = false) => TweenUpdater.tweens.Remove(this);
+        public void Kill() => TweenUpdater.tweens.Remove(this);
     }
 
     public static class ShortcutExtensions

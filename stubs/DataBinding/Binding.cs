@@ -1,13 +1,12 @@
-// Stand-in for the data-binding frame VLabUIFrame.DataBinding.Binding: a view's binding context keeps its data
-// context; binding sets have nothing to bind (the views declare no binding), so Build() does nothing.
-using System.Runtime.CompilerServices;
+// Stand-in for the data-binding frame VLabUIFrame.DataBinding.Binding: the views declare no binding, so a view's
+// binding context takes its data context and binds nothing, and Build() does nothing.
 using UnityEngine;
 
 namespace VLabUIFrame.DataBinding.Binding
 {
     public interface IBindingContext
     {
-        object DataContext { get; set; }
+        object DataContext { set; }
     }
 
     public class BindingSet<TTarget, TSource>
@@ -21,12 +20,12 @@ namespace VLabUIFrame.DataBinding.Binding
     {
         private class Context : IBindingContext
         {
-            public object DataContext { get; set; }
+            public object DataContext { set { } }
         }
 
-        private static readonly ConditionalWeakTable<Behaviour, Context> contexts = new ConditionalWeakTable<Behaviour, Context>();
+        private static readonly Context context = new Context();
 
-        public static IBindingContext BindingContext(this Behaviour behaviour) => contexts.GetValue(behaviour, b => new Context());
+        public static IBindingContext BindingContext(this Behaviour behaviour) => context;
 
         public static BindingSet<TTarget, TSource> CreateBindingSet<TTarget, TSource>(this TTarget target, TSource source) where TTarget : Behaviour
             => new BindingSet<TTarget, TSource>();

@@ -10,6 +10,7 @@ using RalvoRo.CommonUI;
 using RalvoRo.PlayerCore.Courseware;
 using UnityEngine;
 
+#pragma warning disable CS0649 // the lab file's fields are filled by the JSON reader
 namespace RalvoRo.PlayerCore.Player
 {
     public static class PlayerEntry
@@ -27,11 +28,7 @@ namespace RalvoRo.PlayerCore.Player
         public static void LoadLab(string json, VLabParameterMgr mgr)
         {
             LabFile lab = JsonSerializer.Deserialize<LabFile>(json, options);
-            CommonUIUtil.LanguageTable.Clear();
-            foreach (var pair in lab.language)
-            {
-                CommonUIUtil.LanguageTable[pair.Key] = pair.Value;
-            }
+            CommonUIUtil.LanguageTable = lab.language;
             mgr.Params.Clear();
             LabObjectIdManager.Instance.Clear();
             CourseScene = new CourseScene();

@@ -3,9 +3,9 @@
 // in ReceivedCalls. Partial: each view model job adds its requests in VLabParameterMgr.<Job>.cs, recording
 // them with AddCall and, when they change an object, sending SendParamChanged.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using RalvoRo.CommonUI;
 
 namespace RalvoRo.PlayerCore.Player
@@ -61,38 +61,10 @@ namespace RalvoRo.PlayerCore.Player
             AddCall(nameof(OnClickUI));
         }
 
-        /// <summary>Records a request: arrays flattened, floats "0.###" (invariant), bools true/false.</summary>
+        /// <summary>Records a request (SetParam's array is the args themselves): floats "0.###" (invariant).</summary>
         private void AddCall(string method, params object[] args)
         {
-            var texts = new List<string>();
-            foreach (object arg in args)
-            {
-                if (arg is IEnumerable list && !(arg is string))
-                {
-                    foreach (object item in list)
-                    {
-                        texts.Add(Text(item));
-                    }
-                }
-                else
-                {
-                    texts.Add(Text(arg));
-                }
-            }
-            ReceivedCalls.Add(method + "(" + string.Join(", ", texts) + ")");
-        }
-
-        private static string Text(object arg)
-        {
-            if (arg is float || arg is double)
-            {
-                return Convert.ToDouble(arg).ToString("0.###", CultureInfo.InvariantCulture);
-            }
-            if (arg is bool)
-            {
-                return (bool)arg ? "true" : "false";
-            }
-            return Convert.ToString(arg, CultureInfo.InvariantCulture);
+            ReceivedCalls.Add(method + "(" + string.Join(", ", args.Select(arg => arg is float f ? f.ToString("0.###", CultureInfo.InvariantCulture) : arg)) + ")");
         }
 
         /// <summary>Tells the UI that the object of the entity id changed ("LabObjectParamChanged", the id as int).</summary>

@@ -14,13 +14,13 @@ namespace RalvoRo.UIWidgets.EasyLayout
 
         internal override void Arrange()
         {
-            float x = padding.left, y = padding.top, rowHeight = 0, width = 0;
+            float x = 0, y = 0, rowHeight = 0, width = 0;
             int inRow = 0;
             foreach (RectTransform child in LayoutChildren)
             {
                 if (CompactConstraintCount > 0 && inRow == CompactConstraintCount)
                 {
-                    x = padding.left;
+                    x = 0;
                     y += rowHeight + Spacing.y;
                     rowHeight = 0;
                     inRow = 0;
@@ -33,8 +33,8 @@ namespace RalvoRo.UIWidgets.EasyLayout
                 x += size.x + Spacing.x;
                 inRow++;
             }
-            rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width + padding.right);
-            rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, y + rowHeight + padding.bottom);
+            rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
+            rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, y + rowHeight);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace RalvoRo.UIWidgets
     }
 
     /// <summary>Value kept within Min..Max; a change fires the event; the plus and minus buttons add or take
-    /// Step while the spinner is enabled and interactable; the optional text shows the value.</summary>
+    /// Step while the spinner is enabled and interactable; the text shows the value.</summary>
     public abstract class SpinnerBase<T> : Selectable where T : struct, INumber<T>, IMinMaxValue<T>
     {
         [SerializeField] private Button _plusButton = null;
@@ -50,7 +50,7 @@ namespace RalvoRo.UIWidgets
                 T clamped = T.Clamp(value, Min, Max);
                 bool changed = clamped != _value;
                 _value = clamped;
-                if (_text != null) _text.text = Show(clamped);
+                _text.text = Show(clamped);
                 if (changed) Changed(clamped);
             }
         }
@@ -60,8 +60,8 @@ namespace RalvoRo.UIWidgets
 
         private void Awake()
         {
-            _plusButton?.onClick.AddListener(() => Add(Step));
-            _minusButton?.onClick.AddListener(() => Add(-Step));
+            _plusButton.onClick.AddListener(() => Add(Step));
+            _minusButton.onClick.AddListener(() => Add(-Step));
         }
 
         private void Add(T step)

@@ -20,7 +20,6 @@ namespace UnityEngine
         internal static int suspend; // > 0 while a tree is being built: no messages
         private static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>Steps frames: each runs pending Start, Update, coroutines, LateUpdate; time advances 1/30 s.</summary>
         public static void Step(int frames = 1)
@@ -28,7 +27,6 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++)
             {
                 Time.frameCount++;
-                Time.time = Time.frameCount / 30f;
                 while (pendingStart.Count > 0)
                 {
                     MonoBehaviour[] starting = pendingStart.ToArray();
@@ -42,7 +40,7 @@ namespace UnityEngine
                 Send("Update");
                 foreach (Coroutine coroutine in coroutines.ToArray())
                 {
-                    if (Time.frameCount >= coroutine.waitFrame && Time.time + 1e-4f >= coroutine.waitTime && (coroutine.waitFor == null || coroutine.waitFor.done))
+                    if (!coroutine.done && Time.frameCount >= coroutine.waitFrame && Time.time + 1e-4f >= coroutine.waitTime)
                     {
                         Advance(coroutine);
                     }
@@ -51,7 +49,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every object; clears errors, time, input; the screen is 1920 x 1080 again.</summary>
+        /// <summary>Destroys every object; clears errors, time, input.</summary>
         public static void Reset()
         {
             foreach (GameObject go in objects.ToArray()) if (go.transform.parent is null) Destroy(go);
@@ -60,26 +58,20 @@ namespace UnityEngine
             coroutines.Clear();
             Errors.Clear();
             Time.frameCount = 0;
-            Time.time = 0;
             Input.Reset();
-            Screen.width = 1920;
-            Screen.height = 1080;
         }
 
-        public static void Click(GameObject go) => Pointer<IPointerClickHandler>(go, default, (h, e) => h.OnPointerClick(e));
-        public static void PointerDown(GameObject go) => Pointer<IPointerDownHandler>(go, default, (h, e) => h.OnPointerDown(e));
-        public static void PointerUp(GameObject go) => Pointer<IPointerUpHandler>(go, default, (h, e) => h.OnPointerUp(e));
-        public static void PointerEnter(GameObject go) => Pointer<IPointerEnterHandler>(go, default, (h, e) => h.OnPointerEnter(e));
-        public static void PointerExit(GameObject go) => Pointer<IPointerExitHandler>(go, default, (h, e) => h.OnPointerExit(e));
-        public static void BeginDrag(GameObject go, Vector2 delta) => Pointer<IBeginDragHandler>(go, delta, (h, e) => h.OnBeginDrag(e));
-        public static void Drag(GameObject go, Vector2 delta) => Pointer<IDragHandler>(go, delta, (h, e) => h.OnDrag(e));
-        public static void EndDrag(GameObject go, Vector2 delta) => Pointer<IEndDragHandler>(go, delta, (h, e) => h.OnEndDrag(e));
+        public static void Click(GameObject go) => Pointer<IPointerClickHandler>(go, (h, e) => h.OnPointerClick(e));
+        public static void PointerDown(GameObject go) => Pointer<IPointerDownHandler>(go, (h, e) => h.OnPointerDown(e));
+        public static void PointerUp(GameObject go) => Pointer<IPointerUpHandler>(go, (h, e) => h.OnPointerUp(e));
+        public static void PointerEnter(GameObject go) => Pointer<IPointerEnterHandler>(go, (h, e) => h.OnPointerEnter(e));
+        public static void PointerExit(GameObject go) => Pointer<IPointerExitHandler>(go, (h, e) => h.OnPointerExit(e));
 
         /// <summary>As the event system: to every enabled handler on the nearest object from go upward that has one.</summary>
-        private static void Pointer<T>(GameObject go, Vector2 delta, Action<T, PointerEventData> send)
+        private static void Pointer<T>(GameObject go, Action<T, PointerEventData> send)
         {
             if (go == null || !go.activeInHierarchy) return;
-            var data = new PointerEventData(EventSystem.current) { position = Input.mousePosition, delta = delta };
+            var data = new PointerEventData();
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 T[] handlers = t.gameObject.components.Where(c => !(c is Behaviour b) || b.isActiveAndEnabled).OfType<T>().ToArray();
@@ -95,14 +87,10 @@ namespace UnityEngine
         /// <summary>Calls the message on the most derived type declaring it; an exception is logged.</summary>
         private static void Send(MonoBehaviour behaviour, string message)
         {
-            Type type = behaviour.GetType();
-            if (!messages.TryGetValue((type, message), out MethodInfo method))
+            MethodInfo method = null;
+            for (Type t = behaviour.GetType(); method == null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                }
-                messages[(type, message)] = method;
+                method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
             }
             try { method?.Invoke(behaviour, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
@@ -196,7 +184,6 @@ namespace UnityEngine
                 return null;
             }
             var coroutine = new Coroutine { owner = owner, routine = routine };
-            coroutine.stack.Push(routine);
             coroutines.Add(coroutine);
             Advance(coroutine);
             return coroutine;
@@ -208,29 +195,15 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        /// <summary>Runs to the next yield: a nested IEnumerator runs inside; WaitForSeconds waits game time,
-        /// a Coroutine waits for its end, anything else one frame.</summary>
+        /// <summary>Runs to the next yield: WaitForSeconds waits game time, anything else one frame.</summary>
         private static void Advance(Coroutine coroutine)
         {
             try
             {
-                while (!coroutine.done)
+                if (coroutine.routine.MoveNext())
                 {
-                    IEnumerator top = coroutine.stack.Peek();
-                    if (!top.MoveNext())
-                    {
-                        coroutine.stack.Pop();
-                        if (coroutine.stack.Count == 0) break;
-                        continue;
-                    }
-                    if (top.Current is IEnumerator nested)
-                    {
-                        coroutine.stack.Push(nested);
-                        continue;
-                    }
                     coroutine.waitFrame = Time.frameCount + 1;
-                    coroutine.waitTime = top.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
-                    coroutine.waitFor = top.Current as Coroutine;
+                    coroutine.waitTime = coroutine.routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
                     return;
                 }
             }
@@ -245,18 +218,18 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; internal set; }
+        public static float time => frameCount / 30f;
         public static float deltaTime => 1f / 30;
         public static int frameCount { get; internal set; }
     }
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1920;
-        public static int height { get; internal set; } = 1080;
+        public const int width = 1920, height = 1080;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    /// <summary>Began: a touch's default phase.</summary>
+    public enum TouchPhase { Began, Moved }
 
     public struct Touch
     {
@@ -279,7 +252,7 @@ namespace UnityEngine
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
-        public static void SetTouches(params Touch[] value) => touches = value ?? new Touch[0];
+        public static void SetTouches(params Touch[] value) => touches = value;
 
         internal static void Reset()
         {
@@ -311,24 +284,18 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal int waitFrame;
         internal float waitTime;
-        internal Coroutine waitFor;
     }
 }

@@ -1,7 +1,7 @@
-// Stand-in for Unity's UnityEngine.UI auto layout (engine), plainly: LayoutElement, Vertical/HorizontalLayoutGroup
-// (stack the active children from the top-left with padding and spacing), GridLayoutGroup (kept, places nothing),
-// ContentSizeFitter (preferred size) and LayoutRebuilder.ForceRebuildLayoutImmediate (children first).
-// A child's preferred size: its LayoutElement's, else its layout group's, else its Text's, else its rect's.
+// Stand-in for Unity's UnityEngine.UI auto layout (engine), plainly: LayoutElement (ignoreLayout),
+// Vertical/HorizontalLayoutGroup (stack the active children from the top-left with spacing), GridLayoutGroup (kept,
+// places nothing), ContentSizeFitter (preferred height) and LayoutRebuilder.ForceRebuildLayoutImmediate (children
+// first). A child's preferred size: its layout group's, else its Text's, else its rect's.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
@@ -11,13 +11,10 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout;
-        public float preferredWidth = -1, preferredHeight = -1;
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding = new RectOffset();
-
         internal RectTransform rectTransform => transform as RectTransform;
 
         /// <summary>The active children that take part in the layout.</summary>
@@ -33,16 +30,15 @@ namespace UnityEngine.UI
         public float spacing;
 
         private int Axis => this is VerticalLayoutGroup ? 1 : 0;
-        private float Padding(int axis) => axis == 0 ? padding.left + padding.right : padding.top + padding.bottom;
 
         internal override void Arrange()
         {
-            float position = Axis == 1 ? padding.top : padding.left;
+            float position = 0;
             foreach (RectTransform child in LayoutChildren)
             {
                 float size = LayoutRebuilder.Preferred(child, Axis), across = child.rect.size[1 - Axis];
                 child.SetInsetAndSizeFromParentEdge(Axis == 1 ? RectTransform.Edge.Top : RectTransform.Edge.Left, position, size);
-                child.SetInsetAndSizeFromParentEdge(Axis == 1 ? RectTransform.Edge.Left : RectTransform.Edge.Top, Axis == 1 ? padding.left : padding.top, across);
+                child.SetInsetAndSizeFromParentEdge(Axis == 1 ? RectTransform.Edge.Left : RectTransform.Edge.Top, 0, across);
                 position += size + spacing;
             }
         }
@@ -50,8 +46,8 @@ namespace UnityEngine.UI
         internal override float Preferred(int axis)
         {
             float[] sizes = LayoutChildren.Select(c => LayoutRebuilder.Preferred(c, axis)).ToArray();
-            if (sizes.Length == 0) return Padding(axis);
-            return Padding(axis) + (axis == Axis ? sizes.Sum() + spacing * (sizes.Length - 1) : sizes.Max());
+            if (sizes.Length == 0) return 0;
+            return axis == Axis ? sizes.Sum() + spacing * (sizes.Length - 1) : sizes.Max();
         }
     }
 
@@ -69,9 +65,9 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, PreferredSize }
 
-        public FitMode horizontalFit, verticalFit;
+        public FitMode verticalFit;
     }
 
     public static class LayoutRebuilder
@@ -84,10 +80,9 @@ namespace UnityEngine.UI
                 ForceRebuildLayoutImmediate(child);
             }
             ContentSizeFitter fitter = layoutRoot.GetComponent<ContentSizeFitter>();
-            if (fitter != null && fitter.enabled)
+            if (fitter != null && fitter.enabled && fitter.verticalFit == ContentSizeFitter.FitMode.PreferredSize)
             {
-                if (fitter.horizontalFit == ContentSizeFitter.FitMode.PreferredSize) layoutRoot.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, Preferred(layoutRoot, 0));
-                if (fitter.verticalFit == ContentSizeFitter.FitMode.PreferredSize) layoutRoot.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Preferred(layoutRoot, 1));
+                layoutRoot.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Preferred(layoutRoot, 1));
             }
             LayoutGroup group = layoutRoot.GetComponent<LayoutGroup>();
             if (group != null && group.enabled) group.Arrange();
@@ -95,9 +90,6 @@ namespace UnityEngine.UI
 
         internal static float Preferred(RectTransform rect, int axis)
         {
-            LayoutElement element = rect.GetComponent<LayoutElement>();
-            float size = element != null && element.enabled ? (axis == 0 ? element.preferredWidth : element.preferredHeight) : -1;
-            if (size >= 0) return size;
             LayoutGroup group = rect.GetComponent<LayoutGroup>();
             if (group != null && group.enabled) return group.Preferred(axis);
             Text text = rect.GetComponent<Text>();

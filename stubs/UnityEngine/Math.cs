@@ -1,5 +1,5 @@
 // Stand-in for Unity's math value types (engine): Vector2, Vector3, Quaternion (Unity's Z-X-Y Euler order),
-// Color, ColorUtility, Rect, Bounds, RectOffset and Mathf.
+// Color, ColorUtility, Rect, Bounds and Mathf.
 using System;
 using System.Globalization;
 
@@ -27,12 +27,7 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => a * d;
-        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
 
@@ -52,7 +47,6 @@ namespace UnityEngine
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 forward => new Vector3(0, 0, 1);
-        public static Vector3 back => new Vector3(0, 0, -1);
         public static Vector3 up => new Vector3(0, 1, 0);
         public static Vector3 right => new Vector3(1, 0, 0);
 
@@ -65,32 +59,16 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 
-        /// <summary>Direction turned spherically, length interpolated linearly (t clamped; 1 gives b itself).</summary>
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            if (t == 0) return a;
-            if (t == 1) return b;
-            float la = a.magnitude, lb = b.magnitude;
-            if (la < 1e-6f || lb < 1e-6f) return Lerp(a, b, t);
-            Vector3 da = a / la, db = b / lb;
-            float angle = MathF.Acos(Mathf.Clamp(Dot(da, db), -1, 1));
-            Vector3 dir = angle < 1e-5f ? da : (da * MathF.Sin((1 - t) * angle) + db * MathF.Sin(t * angle)) / MathF.Sin(angle);
-            return dir * (la + (lb - la) * t);
-        }
+        /// <summary>Plainly linear; t = 1 (the project's one use) gives b itself.</summary>
+        public static Vector3 Slerp(Vector3 a, Vector3 b, float t) => t >= 1 ? b : Lerp(a, b, t);
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
-        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
         public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
     }
 
     [Serializable]
@@ -184,7 +162,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
             }
-            set { this = Euler(value); }
         }
 
         private static float Degrees(float radians)
@@ -205,8 +182,6 @@ namespace UnityEngine
             Vector3 t = Vector3.Cross(u, v) * 2;
             return v + t * q.w + Vector3.Cross(u, t);
         }
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
     }
 
     [Serializable]
@@ -219,26 +194,22 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1);
         public static Color yellow => new Color(1, 0.92156863f, 0.015686275f);
 
-        public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-        public static bool operator !=(Color x, Color y) => !(x == y);
-        public override bool Equals(object o) => o is Color c && this == c;
+        public override bool Equals(object o) => o is Color c && r == c.r && g == c.g && b == c.b && a == c.a;
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
     public static class ColorUtility
     {
-        /// <summary>"#RRGGBB" or "#RRGGBBAA".</summary>
+        /// <summary>"#RRGGBB".</summary>
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(1, 1, 1);
-            if (htmlString == null || htmlString.Length < 7 || htmlString[0] != '#' || !uint.TryParse(htmlString.Substring(1), NumberStyles.HexNumber, null, out uint v))
+            if (htmlString.Length != 7 || htmlString[0] != '#' || !uint.TryParse(htmlString.Substring(1), NumberStyles.HexNumber, null, out uint v))
             {
                 return false;
             }
-            if (htmlString.Length == 7) v = (v << 8) | 0xFF;
-            else if (htmlString.Length != 9) return false;
-            color = new Color((v >> 24) / 255f, ((v >> 16) & 0xFF) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f);
+            color = new Color((v >> 16) / 255f, ((v >> 8) & 0xFF) / 255f, (v & 0xFF) / 255f);
             return true;
         }
     }
@@ -257,7 +228,6 @@ namespace UnityEngine
         public float yMax => y + height;
 
         public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
     }
 
     [Serializable]
@@ -277,13 +247,6 @@ namespace UnityEngine
         private void SetMinMax(Vector3 lo, Vector3 hi) { center = (lo + hi) * 0.5f; size = hi - lo; }
         private static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(MathF.Min(a.x, b.x), MathF.Min(a.y, b.y), MathF.Min(a.z, b.z));
         private static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(MathF.Max(a.x, b.x), MathF.Max(a.y, b.y), MathF.Max(a.z, b.z));
-        public override string ToString() => "Center: " + center + ", Extents: " + extents;
-    }
-
-    [Serializable]
-    public class RectOffset
-    {
-        public int left, right, top, bottom;
     }
 
     public static class Mathf
@@ -292,10 +255,8 @@ namespace UnityEngine
 
         public static float Abs(float f) => MathF.Abs(f);
         public static float Max(float a, float b) => a > b ? a : b;
-        public static int Max(int a, int b) => a > b ? a : b;
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
-        public static float Tan(float f) => MathF.Tan(f);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
         public static float Clamp01(float f) => Clamp(f, 0, 1);
 

@@ -29,18 +29,13 @@ namespace UnityEngine
         public static void Destroy(Object obj) => Engine.Destroy(obj);
         public static void DestroyImmediate(Object obj) => Engine.Destroy(obj);
 
-        public static T Instantiate<T>(T original) where T : Object => Clone(original, null, true);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => Clone(original, parent, worldPositionStays);
+        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
 
-        /// <summary>Clones original's whole GameObject tree; returns the clone's object matching original.</summary>
-        private static T Clone<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        /// <summary>Clones original's whole GameObject tree (under parent, local place kept; without one, world place
+        /// kept); returns the clone's object matching original.</summary>
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null)
-            {
-                throw new ArgumentException("The Object you want to instantiate is null.");
-            }
+            GameObject source = original as GameObject ?? (original as Component).gameObject;
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject clone;
             Engine.suspend++;
@@ -62,7 +57,7 @@ namespace UnityEngine
                 {
                     clone.transform.SetParent(parent, false);
                 }
-                if (parent == null || worldPositionStays)
+                else
                 {
                     clone.transform.position = source.transform.position;
                     clone.transform.rotation = source.transform.rotation;
@@ -166,11 +161,6 @@ namespace UnityEngine
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
 
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type type in components) AddComponent(type);
-        }
-
         internal GameObject(string name, bool rect)
         {
             this.name = name;
@@ -198,7 +188,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -214,51 +203,30 @@ namespace UnityEngine
             foreach (Transform child in go.transform.children) Collect(child.gameObject, includeInactive, found);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T found = t.gameObject.activeInHierarchy ? t.GetComponent<T>() : default;
-                if (found != null) return found;
-            }
-            return default;
-        }
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        /// <summary>A UI component or a RectTransform turns the Transform into a RectTransform (Unity's rule).</summary>
+        /// <summary>A UI component turns the Transform into a RectTransform (Unity's rule).</summary>
         public Component AddComponent(Type type)
         {
-            if ((type == typeof(RectTransform) || typeof(UIBehaviour).IsAssignableFrom(type)) && !(transform is RectTransform))
+            if (typeof(UIBehaviour).IsAssignableFrom(type) && !(transform is RectTransform))
             {
                 var rect = new RectTransform { parentTransform = transform.parentTransform, localRotation = transform.localRotation, localScale = transform.localScale };
                 rect.children.AddRange(transform.children);
                 rect.children.ForEach(c => c.parentTransform = rect);
-                transform.parentTransform?.children.Insert(transform.GetSiblingIndex(), rect);
-                transform.parentTransform?.children.Remove(transform);
+                if (rect.parentTransform != null) rect.parentTransform.children[transform.GetSiblingIndex()] = rect;
                 components[components.IndexOf(transform)] = rect;
                 rect.gameObject = this;
                 rect.localPosition = transform.localPosition;
                 transform.destroyed = true;
                 transform = rect;
             }
-            if (typeof(Transform).IsAssignableFrom(type)) return transform;
             var component = Attach((Component)Activator.CreateInstance(type, true));
             if (component is MonoBehaviour behaviour) Engine.UpdateBehaviour(behaviour);
             return component;
         }
 
-        /// <summary>The active object of that name, or at that "root/child/..." path.</summary>
-        public static GameObject Find(string name)
-        {
-            string[] path = name.Split(new[] { '/' }, 2);
-            foreach (GameObject go in Engine.objects)
-            {
-                Transform found = path.Length == 1 ? go.transform : go.transform.parent is null ? go.transform.Find(path[1]) : null;
-                if (found != null && go.name == path[0] && found.gameObject.activeInHierarchy) return found.gameObject;
-            }
-            return null;
-        }
+        /// <summary>The active object of that name.</summary>
+        public static GameObject Find(string name) => Engine.objects.Find(go => go.name == name && go.activeInHierarchy);
     }
 
     public class Component : Object
@@ -266,13 +234,21 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
+
+        /// <summary>On this object or the nearest parent having one (the caller's objects are active).</summary>
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                T found = t.GetComponent<T>();
+                if (found != null) return found;
+            }
+            return default;
+        }
     }
 
     public class Behaviour : Component
@@ -299,7 +275,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.routine == routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
     }
 }

@@ -9,15 +9,14 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60;
-
         /// <summary>The first enabled camera tagged "MainCamera" on an active object.</summary>
         public static Camera main => Engine.objects.Where(go => go.tag == "MainCamera").Select(go => go.GetComponent<Camera>())
             .FirstOrDefault(c => c != null && c.isActiveAndEnabled);
 
         public float aspect => (float)Screen.width / Screen.height;
 
-        private float HalfHeight(float depth) => depth * MathF.Tan(fieldOfView * Mathf.Deg2Rad / 2);
+        /// <summary>Half the height seen at that depth (field of view 60).</summary>
+        private static float HalfHeight(float depth) => depth * MathF.Tan(MathF.PI / 6);
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
@@ -51,7 +50,7 @@ namespace UnityEngine
                 origin = cam.transform.position;
                 direction = cam.transform.rotation * cam.CameraPoint(new Vector3(screenPoint.x, screenPoint.y, 1));
             }
-            Vector3 normal = rect.rotation * Vector3.back;
+            Vector3 normal = rect.forward;
             float d = Vector3.Dot(direction, normal);
             worldPoint = Vector3.zero;
             if (Mathf.Abs(d) < 1e-6f) return false;
@@ -73,7 +72,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material material;
         /// <summary>The mesh's bounds in local space (a unit cube unless set).</summary>
         public Bounds localBounds = new Bounds(Vector3.zero, Vector3.one);
@@ -102,15 +100,15 @@ namespace UnityEngine
         public float startWidth, endWidth;
         public Color startColor, endColor;
 
-        public int positionCount { get { return positions.Length; } set { Array.Resize(ref positions, value); } }
+        public int positionCount { set { Array.Resize(ref positions, value); } }
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
         public Vector3 GetPosition(int index) => positions[index];
     }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool enabled = true;
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public abstract Bounds bounds { get; }
     }
 
     public class BoxCollider : Collider
@@ -120,17 +118,17 @@ namespace UnityEngine
         public override Bounds bounds => Renderer.WorldBounds(transform, new Bounds(center, size));
     }
 
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+    public enum CollisionDetectionMode { Discrete }
 
     public class Rigidbody : Component
     {
-        public bool useGravity = true, isKinematic;
+        public bool useGravity, isKinematic;
         public CollisionDetectionMode collisionDetectionMode;
     }
 
     public class Animator : Behaviour
     {
-        public float speed = 1;
+        public float speed;
     }
 
     public class Shader : Object
@@ -156,9 +154,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
+        public Texture2D texture { get; internal set; }
     }
 
     public static class RenderSettings
@@ -168,10 +164,8 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Model3D" };
-
-        /// <summary>Unity's built-in layers, and the project's "Model3D" (8); -1 for an unknown name.</summary>
-        public static int NameToLayer(string layerName) => layerName == null ? -1 : Array.IndexOf(names, layerName);
+        /// <summary>The project's one layer, "Model3D": 8; -1 for another name.</summary>
+        public static int NameToLayer(string layerName) => layerName == "Model3D" ? 8 : -1;
     }
 
     public class Canvas : Behaviour
@@ -184,7 +178,7 @@ namespace UnityEngine
 
     public class CanvasGroup : Behaviour
     {
-        public float alpha = 1;
-        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+        public float alpha;
+        public bool interactable = true;
     }
 }

@@ -2,7 +2,7 @@
 // file <AppContext.BaseDirectory>/Resources/<name>.layout (format in DESIGN.md "Layouts"):
 //   Name[ : Component ... size=W,H pos=X,Y inactive @field=path|path @field=#RRGGBB @field=value]   # comment
 // two spaces of indent a level deeper; paths are relative to the node ("." itself, ".." its parent), in double
-// quotes when they hold spaces. Other assets (sprites, textures) are missing art: null.
+// quotes when they hold spaces. The sprites and textures a prefab would hold are missing art: null.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,12 +17,10 @@ namespace UnityEngine
     public static class Resources
     {
         private static Dictionary<string, Type> componentTypes;
-        private static int assemblyCount;
 
         public static T Load<T>(string path) where T : Object
         {
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".layout");
-            if (!typeof(T).IsAssignableFrom(typeof(GameObject)) || !File.Exists(file)) return null;
             return (T)(Object)Build(file, File.ReadAllLines(file));
         }
 
@@ -73,15 +71,14 @@ namespace UnityEngine
             return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
         }
 
-        /// <summary>A component type by short name, among the types of the stand-ins and of assemblies using them.</summary>
+        /// <summary>A component type by short name, among the types of the stand-ins and of the loaded assemblies
+        /// using them (the views' assembly is loaded before a window is first opened).</summary>
         private static Type ComponentType(string name)
         {
-            Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
-            if (componentTypes == null || assemblies.Length != assemblyCount)
+            if (componentTypes == null)
             {
-                assemblyCount = assemblies.Length;
                 componentTypes = new Dictionary<string, Type>();
-                foreach (Assembly assembly in assemblies.Where(a => a == typeof(Component).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == typeof(Component).Assembly.GetName().Name)))
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == typeof(Component).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == typeof(Component).Assembly.GetName().Name)))
                 {
                     foreach (Type type in assembly.GetTypes().Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters))
                     {
@@ -111,18 +108,15 @@ namespace UnityEngine
             throw new FormatException(where + ": no field " + name + " on " + node.name);
         }
 
-        /// <summary>path|path for a list or array, #RRGGBB for a colour, a path for an object, else the plain value.</summary>
+        /// <summary>path|path for a List, #RRGGBB for a colour, a path for an object, else the plain value.</summary>
         private static object Value(Type type, string value, GameObject node, string where)
         {
-            Type item = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-            if (item != null)
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
-                object[] items = value.Split('|').Select(v => Value(item, v, node, where)).ToArray();
-                var list = type.IsArray ? Array.CreateInstance(item, items.Length) : (IList)Activator.CreateInstance(type);
-                for (int i = 0; i < items.Length; i++)
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (string item in value.Split('|'))
                 {
-                    if (type.IsArray) list[i] = items[i];
-                    else list.Add(items[i]);
+                    list.Add(Value(type.GetGenericArguments()[0], item, node, where));
                 }
                 return list;
             }
@@ -137,7 +131,7 @@ namespace UnityEngine
                 {
                     target = part == ".." ? target?.parent : target?.Find(part);
                 }
-                object found = target == null ? null : type == typeof(GameObject) ? target.gameObject : (object)target.GetComponent(type);
+                object found = target == null ? null : type == typeof(GameObject) ? target.gameObject : (object)target.gameObject.GetComponent(type);
                 return found ?? throw new FormatException(where + ": no " + type.Name + " at " + value);
             }
             return type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);

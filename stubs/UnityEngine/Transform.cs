@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
+    public enum Space { World }
 
     public class Transform : Component
     {
@@ -17,8 +17,8 @@ namespace UnityEngine
         public virtual Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 localEulerAngles => localRotation.eulerAngles;
+        public Vector3 eulerAngles => rotation.eulerAngles;
 
         public Vector3 position
         {
@@ -51,17 +51,12 @@ namespace UnityEngine
 
         private static Vector3 Divide(Vector3 a, Vector3 b) => new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            if (relativeTo == Space.Self) localRotation = localRotation * Quaternion.Euler(eulers);
-            else rotation = Quaternion.Euler(eulers) * rotation;
-        }
+        /// <summary>About the world axes (the one Space the project uses).</summary>
+        public void Rotate(Vector3 eulers, Space relativeTo) => rotation = Quaternion.Euler(eulers) * rotation;
 
-        public void LookAt(Transform target) => LookAt(target.position);
-
-        public void LookAt(Vector3 worldPosition)
+        public void LookAt(Transform target)
         {
-            Vector3 direction = worldPosition - position;
+            Vector3 direction = target.position - position;
             if (direction.magnitude > 1e-6f) rotation = Quaternion.LookRotation(direction, Vector3.up);
         }
 
@@ -102,20 +97,18 @@ namespace UnityEngine
 
         public int GetSiblingIndex() => parentTransform is null ? 0 : parentTransform.children.IndexOf(this);
 
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             if (parentTransform is null) return;
             parentTransform.children.Remove(this);
-            parentTransform.children.Insert(System.Math.Clamp(index, 0, parentTransform.children.Count), this);
+            parentTransform.children.Add(this);
         }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     }
 
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
+        public enum Edge { Left, Top }
 
         [SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -123,11 +116,11 @@ namespace UnityEngine
         [SerializeField] private Vector2 m_SizeDelta = new Vector2(100, 100);
         [SerializeField] private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
+        public Vector2 anchorMin { set { m_AnchorMin = value; } }
+        public Vector2 anchorMax { set { m_AnchorMax = value; } }
         public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
+        public Vector2 pivot { set { m_Pivot = value; } }
 
         private Vector2 ParentSize => parent is RectTransform p ? p.rect.size : Vector2.zero;
 
@@ -161,10 +154,9 @@ namespace UnityEngine
 
         public Vector2 offsetMin
         {
-            get { return m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot); }
             set
             {
-                Vector2 offset = value - offsetMin;
+                Vector2 offset = value - (m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot));
                 m_SizeDelta -= offset;
                 m_AnchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
             }
@@ -172,10 +164,9 @@ namespace UnityEngine
 
         public Vector2 offsetMax
         {
-            get { return m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
             set
             {
-                Vector2 offset = value - offsetMax;
+                Vector2 offset = value - (m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot));
                 m_SizeDelta += offset;
                 m_AnchoredPosition += Vector2.Scale(offset, m_Pivot);
             }
@@ -189,11 +180,10 @@ namespace UnityEngine
 
         public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
         {
-            int i = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            m_AnchorMin[i] = m_AnchorMax[i] = end ? 1 : 0;
+            int i = edge == Edge.Top ? 1 : 0;
+            m_AnchorMin[i] = m_AnchorMax[i] = i;
             m_SizeDelta[i] = size;
-            m_AnchoredPosition[i] = end ? -inset - size * (1 - m_Pivot[i]) : inset + size * m_Pivot[i];
+            m_AnchoredPosition[i] = i == 1 ? -inset - size * (1 - m_Pivot[i]) : inset + size * m_Pivot[i];
         }
 
         /// <summary>World corners: bottom-left, top-left, top-right, bottom-right.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.UI controls (engine): Graphic, Text (measured plainly: half the font size a
-// Latin character, the full size a CJK one, lines times the font size), Image, Selectable, Button, Toggle and
-// ToggleGroup (Unity's group rules), Slider (clamps, fires on change), Dropdown, ScrollRect, Outline.
+// Latin character, the full size a CJK one, lines wrapped at its width times the font size), Image, Selectable,
+// Button, Toggle and ToggleGroup (Unity's group rules), Slider (clamps, fires on change), Dropdown, ScrollRect,
+// Outline. The text enums only type the fields the project copies: their values are never named.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,10 +10,10 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
+    public enum TextAnchor { }
+    public enum FontStyle { }
+    public enum HorizontalWrapMode { }
+    public enum VerticalWrapMode { }
 }
 
 namespace UnityEngine.UI
@@ -21,20 +22,15 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public RectTransform rectTransform => transform as RectTransform;
-        public virtual Texture mainTexture => null;
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] private string m_Text = "";
         public int fontSize = 14;
         public FontStyle fontStyle;
-        public float lineSpacing = 1;
-        public bool supportRichText = true;
+        public float lineSpacing;
+        public bool supportRichText;
         public TextAnchor alignment;
         public bool alignByGeometry;
         public HorizontalWrapMode horizontalOverflow;
@@ -47,25 +43,25 @@ namespace UnityEngine.UI
 
         public float preferredWidth => m_Text.Split('\n').Max(Width);
 
-        /// <summary>Lines (wrapped at the rect's width unless overflowing) times the font size.</summary>
+        /// <summary>Lines (wrapped at the rect's width) times the font size.</summary>
         public float preferredHeight
         {
             get
             {
                 if (m_Text.Length == 0) return 0;
-                float width = horizontalOverflow == HorizontalWrapMode.Wrap ? rectTransform.rect.width : 0;
+                float width = rectTransform.rect.width;
                 return m_Text.Split('\n').Sum(line => width > 0 ? Math.Max(1, (int)Math.Ceiling(Width(line) / width - 1e-4)) : 1) * fontSize;
             }
         }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         [SerializeField] private float m_FillAmount = 1;
 
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-        public override Texture mainTexture => sprite == null ? null : sprite.texture;
+        public Texture mainTexture => sprite == null ? null : sprite.texture;
     }
 
     [Serializable]
@@ -78,25 +74,17 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public SpriteState spriteState;
-        [SerializeField] private Graphic m_TargetGraphic;
 
-        /// <summary>As set, else the Graphic on the same object (as Unity's Awake finds it).</summary>
-        public Graphic targetGraphic
-        {
-            get { return m_TargetGraphic != null ? m_TargetGraphic : GetComponent<Graphic>(); }
-            set { m_TargetGraphic = value; }
-        }
-
-        public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
+        /// <summary>The target graphic (the Graphic on the same object, as Unity's Awake finds it) as an Image.</summary>
+        public Image image => GetComponent<Graphic>() as Image;
 
         /// <summary>interactable, and no CanvasGroup above it forbids interaction.</summary>
-        public virtual bool IsInteractable()
+        public bool IsInteractable()
         {
             for (Transform t = transform; interactable && t != null; t = t.parent)
             {
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
                 if (group != null && group.enabled && !group.interactable) return false;
-                if (group != null && group.ignoreParentGroups) break;
             }
             return interactable;
         }
@@ -116,7 +104,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) onClick.Invoke();
+            if (IsInteractable()) onClick.Invoke();
         }
     }
 
@@ -129,16 +117,15 @@ namespace UnityEngine.UI
         [SerializeField] private ToggleGroup m_Group;
         [SerializeField] private bool m_IsOn;
 
-        public ToggleGroup group { get { return m_Group; } set { SetGroup(value, true); } }
+        public ToggleGroup group { set { SetGroup(value, true); } }
         public bool isOn { get { return m_IsOn; } set { Set(value); } }
 
-        /// <summary>Unity's rule: in an active group without switch-off the last one on stays on; the event
-        /// fires even then.</summary>
+        /// <summary>Unity's rule: in an active group the last one on stays on; the event fires even then.</summary>
         private void Set(bool value)
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
-            if (m_Group != null && m_Group.isActiveAndEnabled && IsActive() && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
+            if (m_Group != null && m_Group.isActiveAndEnabled && IsActive() && (m_IsOn || !m_Group.AnyTogglesOn()))
             {
                 m_IsOn = true;
                 m_Group.NotifyToggleOn(this);
@@ -159,13 +146,12 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) isOn = !isOn;
+            if (IsInteractable()) isOn = !isOn;
         }
     }
 
     public class ToggleGroup : UIBehaviour
     {
-        public bool allowSwitchOff;
         internal readonly List<Toggle> toggles = new List<Toggle>();
 
         public void NotifyToggleOn(Toggle toggle)
@@ -185,8 +171,8 @@ namespace UnityEngine.UI
         public RectTransform handleRect;
         [SerializeField] private float m_MinValue, m_MaxValue = 1, m_Value;
 
-        public float minValue { get { return m_MinValue; } set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
-        public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
+        public float minValue { set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
+        public float maxValue { set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
         public float value { get { return m_Value; } set { Set(value); } }
 
         private void Set(float input)
@@ -209,7 +195,7 @@ namespace UnityEngine.UI
 
     public class Outline : UIBehaviour
     {
-        public Color effectColor = new Color(0, 0, 0, 0.5f);
-        public Vector2 effectDistance = new Vector2(1, -1);
+        public Color effectColor;
+        public Vector2 effectDistance;
     }
 }
