@@ -1,6 +1,6 @@
 // Stand-in for Unity's UnityEngine.Resources (engine): Load<GameObject>(name) builds the prefab from the layout
 // file <AppContext.BaseDirectory>/Resources/<name>.layout (format in DESIGN.md "Layouts"):
-//   Name[ : Component ... size=W,H pos=X,Y inactive @field=path|path @field=#RRGGBB @field=value]   # comment
+//   Name[ : Component ... size=W,H pos=X,Y pivot=X,Y inactive @field=path|path @field=#RRGGBB @field=value]   # comment
 // two spaces of indent a level deeper; paths are relative to the node ("." itself, ".." its parent), in double
 // quotes when they hold spaces. The sprites and textures a prefab would hold are missing art: null.
 using System;
@@ -49,6 +49,7 @@ namespace UnityEngine
                         if (token == "inactive") node.active = false;
                         else if (token.StartsWith("size=")) rect.sizeDelta = Vector(token);
                         else if (token.StartsWith("pos=")) rect.anchoredPosition = Vector(token);
+                        else if (token.StartsWith("pivot=")) rect.pivot = Vector(token);
                         else if (token.StartsWith("@")) fields.Add((node, token.Substring(1, token.IndexOf('=') - 1), token.Substring(token.IndexOf('=') + 1), i + 1));
                         else node.AddComponent(ComponentType(token) ?? throw new FormatException(file + ":" + (i + 1) + ": no component type " + token));
                     }

@@ -168,13 +168,13 @@ namespace VLabPlayerViewPad.Tests
             Engine.Step(10);
             Assert.Equal(new[] { false, true }, marks());
             Assert.Equal(-1050, content.anchoredPosition.x, 1);
-            Assert.Equal(180, text.anchoredPosition.y); // c2, as far as the text scrolls (920 - 740)
+            Assert.Equal(78, text.anchoredPosition.y); // c2's top (below c1, 80 high), less JumpTo's 2
 
             Engine.Click(Find("PicturePart/pageDownBtn"));
             Engine.Step(10);
             Assert.Equal(new[] { true, false }, marks());
             Assert.Equal(-350, content.anchoredPosition.x, 1);
-            Assert.Equal(38, text.anchoredPosition.y); // c1's place
+            Assert.Equal(-2, text.anchoredPosition.y); // c1's top
 
             Engine.Click(Find("PicturePart/pageUpBtn"));
             Assert.Equal(new[] { false, true }, marks());
