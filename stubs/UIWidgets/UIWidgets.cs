@@ -50,10 +50,12 @@ namespace RalvoRo.UIWidgets
                 T clamped = T.Clamp(value, Min, Max);
                 bool changed = clamped != _value;
                 _value = clamped;
-                _text.text = Show(clamped);
+                ShowValue();
                 if (changed) Changed(clamped);
             }
         }
+
+        protected void ShowValue() => _text.text = Show(_value);
 
         protected abstract void Changed(T value);
         protected virtual string Show(T value) => value.ToString();
@@ -86,7 +88,14 @@ namespace RalvoRo.UIWidgets
         public class OnChangeEventFloat : UnityEvent<float> { }
 
         public OnChangeEventFloat onValueChangeFloat = new OnChangeEventFloat();
-        public string Format = "0.00";
+        [SerializeField] private string _format = "0.00";
+
+        /// <summary>The number format of the text; setting it shows the value again.</summary>
+        public string Format
+        {
+            get { return _format; }
+            set { _format = value; ShowValue(); }
+        }
 
         protected override void Changed(float value) => onValueChangeFloat.Invoke(value);
         protected override string Show(float value) => value.ToString(Format);

@@ -83,6 +83,7 @@ namespace VLabPlayerViewPad.Tests
         {
             Transform wnd = Open("3");
             Transform temp = Row(wnd, Temp), volume = Row(wnd, Volume);
+            Assert.Equal("0.5", Text(volume, "Spinner/Value")); // its format "0.0" at open
             Button plus = temp.Find("Spinner/Plus").GetComponent<Button>();
             Assert.True(plus.interactable);
             Click(temp, "Spinner/Plus");
