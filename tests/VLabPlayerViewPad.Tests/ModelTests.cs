@@ -43,6 +43,7 @@ namespace VLabPlayerViewPad.Tests
         public void ModelTab_ShowsTheClone_DragsIt_LabelsIt_ObservesAPart_AndShowsAStructure()
         {
             Open("guid-scope");
+            Assert.Equal("Local view", Find("BaseBtnsPart/localObservation/Label").GetComponent<Text>().text);
             Transform holder = Middle.Find("3DModel");
             Assert.Equal(new[] { "Microscope(Clone)", "Lamp(Clone)" }, Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i).name));
             Assert.True(Model.gameObject.activeSelf);
@@ -209,9 +210,9 @@ namespace VLabPlayerViewPad.Tests
         }
 
         [Fact]
-        public void Structures_PrevAndNextScrollInStepsWithinTheLimits()
+        public void Structures_PrevAndNextScrollInStepsWithinTheLimits_ABadPartPathIsPassedOver()
         {
-            Open("guid-rack");
+            Open("guid-rack"); // Part 0, chosen first, names no part of the model
             Engine.Click(Find("ModeSignPart/back/StructureSign"));
             Engine.Step(3);
             var content = (RectTransform)Find("InteriorPart/Scroll View/Viewport/Content").transform;
@@ -236,7 +237,12 @@ namespace VLabPlayerViewPad.Tests
             }
             Assert.Equal(new[] { -412f, -262f, -112f, 0f, 0f }, xs);
             Assert.True(next.interactable && !pre.interactable);
-            Assert.Empty(Engine.Errors);
+
+            Engine.Click(content.GetComponentsInChildren<Toggle>().First(t => t.GetComponentInChildren<Text>().text == "Part 1").gameObject);
+            Engine.Step(31);
+            Assert.Equal(new[] { "S1" }, Enumerable.Range(1, 9).Select(i => Model.Find("S" + i)).Where(p => p.gameObject.activeSelf).Select(p => p.name));
+            Assert.Contains("The first part", Texts("IntroducePart"));
+            Assert.Equal(new[] { "*** structure part == null **** Nowhere" }, Engine.Errors);
         }
     }
 }

@@ -62,10 +62,16 @@ namespace RalvoRo.CommonUI
             CurStructureId = item.StructureId;
             for (int i = 0; i < _items.Count; i++)
             {
-                GetStructurePart(i).gameObject.SetActive(i == index);
+                SetStructurePartActive(i, i == index);
             }
 
             _animPart = GetStructurePart(index);
+            if (_animPart == null)
+            {
+                Debug.LogErrorFormat("*** structure part == null **** {0}", item.PartPath);
+                item.OnStructureAnimationFinished();
+                return;
+            }
             _animPartScale = _animPart.localScale;
             _animPart.localScale = Vector3.zero;
             _animTwe = _animPart.DOScale(_animPartScale, AnimDuration);
@@ -85,11 +91,19 @@ namespace RalvoRo.CommonUI
             CurStructureId = null;
             for (int i = 0; i < _items.Count; i++)
             {
-                var part = GetStructurePart(i);
-                if (part != null)
-                {
-                    part.gameObject.SetActive(true);
-                }
+                SetStructurePartActive(i, true);
+            }
+        }
+
+        /// <summary>
+        /// A structure whose part the model lacks is passed over
+        /// </summary>
+        private void SetStructurePartActive(int index, bool active)
+        {
+            var part = GetStructurePart(index);
+            if (part != null)
+            {
+                part.gameObject.SetActive(active);
             }
         }
 
