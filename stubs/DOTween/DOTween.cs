@@ -15,8 +15,15 @@ namespace DG.Tweening
         internal float duration, elapsed;
         internal Action<float> apply;
 
-        /// <summary>Stops the tween where it is; onComplete is not called.</summary>
-        public void Kill() => TweenUpdater.tweens.Remove(this);
+        /// <summary>Stops the tween: where it is, or (complete) at its end, calling onComplete; nothing once it has ended.</summary>
+        public void Kill(bool complete = false)
+        {
+            if (TweenUpdater.tweens.Remove(this) && complete)
+            {
+                apply(1);
+                onComplete?.Invoke();
+            }
+        }
     }
 
     public static class ShortcutExtensions

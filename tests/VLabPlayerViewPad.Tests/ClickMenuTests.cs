@@ -149,6 +149,11 @@ namespace VLabPlayerViewPad.Tests
             menu = Reopen(1);
             Assert.Equal(0.5f, TestHost.Find(menu, "Content/ProgressItem/Slider").GetComponent<Slider>().value);
             Assert.Equal("50%", Text(menu, percent + "/Text").text);
+
+            // another object's progress, clicked while the menu is open, starts at 0
+            Reopen(10);
+            Assert.Equal(0, TestHost.Find(menu, "Content/ProgressItem/Slider").GetComponent<Slider>().value);
+            Assert.Equal("0%", Text(menu, percent + "/Text").text);
             Assert.Single(Calls);
             Assert.Empty(Engine.Errors);
         }

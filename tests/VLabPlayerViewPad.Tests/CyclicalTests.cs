@@ -142,6 +142,32 @@ namespace VLabPlayerViewPad.Tests
             Assert.False(icon.activeSelf);
             Assert.Equal("End", label.text);
             Assert.Equal(20, label.fontSize);
+
+            // a rect transform state also applies the object's active flag, through the copy the state keeps
+            var panel = new GameObject("Panel").AddComponent<Image>().rectTransform;
+            change.AddState("Hidden", new ChangeState(ChangeType.RectTransform, new DataRectTransform { gameObj = panel.gameObject, active = false, rectTran = panel, sizeDelta = new Vector2(50, 20) }));
+            change.ChangeState("Hidden");
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.Equal(new Vector2(50, 20), panel.sizeDelta);
+        }
+
+        [Fact]
+        public void AResetEndsTheProcessOnce_AndCountsAPauseUnscaled()
+        {
+            var wnd = Open(2, 0);
+            Engine.Step(30);
+            wnd.ResetTimeControl();
+            Assert.Equal("End", Get<UIState_Change>(wnd, "MainBG/Progress/ButtonState").StateKey);
+            Engine.Step(300);
+            Assert.Equal(new[] { "SetSpeedRate(2)", "SetSpeedRate(1)", "PeriodTimeEnd(1)" }, player.ReceivedCalls);
+
+            wnd = Open(2, 1); // waits paused: the pause counts at its own rate
+            Engine.Step(30);
+            wnd.ResetTimeControl();
+            Engine.Step();
+            Assert.Equal(32f / 30 / 10 * 650 / 700, Get<Image>(wnd, "MainBG/Progress/Bar/Bar_BG/Bar_FG").fillAmount, 3);
+            Assert.Equal(new[] { "SetSpeedRate(1)", "PeriodTimeEnd(1)" }, player.ReceivedCalls);
+            Assert.Empty(Engine.Errors);
         }
     }
 }

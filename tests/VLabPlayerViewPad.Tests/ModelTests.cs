@@ -189,6 +189,16 @@ namespace VLabPlayerViewPad.Tests
                 }
                 Assert.Equal(size * (at.x < 100 ? 0.5f : 1.5f), Model.localScale.x, 2);
             }
+            Input.SetTouches();
+
+            // a wheel turn, then the button held: the model zooms once
+            Input.SetAxis("Mouse ScrollWheel", -0.2f);
+            Engine.Step();
+            Input.SetAxis("Mouse ScrollWheel", 0);
+            Input.SetMouseButton(0, true);
+            Engine.Step(3);
+            Input.SetMouseButton(0, false);
+            Assert.Equal(size * 1.2f, Model.localScale.x, 2);
             Assert.Empty(Engine.Errors);
         }
 
@@ -206,6 +216,13 @@ namespace VLabPlayerViewPad.Tests
                 Near(new Vector2(108 * (i % 8) + 69, i < 8 ? -36 : -96), Pos(items[i].transform));
             }
             Near(new Vector2(8 * 108 + 30, 132), bg.rect.size);
+
+            // another equipment opened while the camera moves to the first point: the move ends, the button works again
+            var localBtn = Find("BaseBtnsPart/localObservation").GetComponent<ButtonAdvanced>();
+            Assert.False(localBtn.interactable);
+            TestHost.Open<EntityObserve_MainWnd>(typeof(EquipmentIntroduceMainWndViewModel), "guid-scope");
+            Assert.True(localBtn.interactable);
+            Assert.Null(GameObject.Find("CamToolObj"));
             Assert.Empty(Engine.Errors);
         }
 

@@ -86,6 +86,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
                 {
                     _uiButtonList[i].SetActive(false);
                 }
+                ShowPageBtn(false);
                 return;
             }
 

@@ -72,8 +72,11 @@ namespace RalvoRo.VLabPlayerViewPad
         {
             SetInteractionInform(labObjClickViewModel.id);
             clickUI.SetVMData(labObjClickViewModel);
-            var clickEvent = Content.AddComponent<ClickEventHand>();
-            clickEvent.clickAction += OnPointerClick;
+            if (Content.GetComponent<ClickEventHand>() == null)
+            {
+                var clickEvent = Content.AddComponent<ClickEventHand>();
+                clickEvent.clickAction += OnPointerClick;
+            }
             SetClickWndPos(labObjClickViewModel.pos);
         }
 
@@ -239,6 +242,7 @@ namespace RalvoRo.VLabPlayerViewPad
                 }
                 else
                 {
+                    ProgressItem.transform.Find("Slider").GetComponent<Slider>().value = 0;
                     ProgressValue.text = "0%";
                     ProgressValues.Add(item.EquipGuid, 0);
                 }

@@ -171,7 +171,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
         {
             if (m_ctrlState != 0 && m_ctrlState != CtrlState.End)
             {
-                TimeControlEnd(needStop: true);
+                SetCtrlState(CtrlState.End);
             }
         }
 

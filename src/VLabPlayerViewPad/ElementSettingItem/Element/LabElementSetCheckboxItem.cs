@@ -74,14 +74,11 @@ namespace RalvoRo.VLabPlayerViewPad
                 }
             }
 
-            if (_selectList.Count > 0)
-            {
-                _selectList.Insert(0, vm.ParaKey);
-                _selectList.Insert(0, string.Empty);
-                SetValue(_selectList.ToArray());
-            }
-
             vm.CheckDisplayValue = _selectList.ToArray();
+
+            _selectList.Insert(0, vm.ParaKey);
+            _selectList.Insert(0, string.Empty);
+            SetValue(_selectList.ToArray());
         }
 
         protected override void InitOthers()

@@ -348,7 +348,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
                     if (trans == null)
                     {
                         Debug.LogErrorFormat("*** mountPoint == null **** {0}", kvp.Value.path);
-                        return;
+                        continue;
                     }
 
                     var _centerTf = trans.transform.position;

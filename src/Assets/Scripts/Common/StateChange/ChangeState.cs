@@ -130,7 +130,7 @@ namespace RalvoRo.VLabPlayerViewPad.Common.StateChange
         /// 构造函数
         /// </summary>
         /// <param name="other">原始数据</param>
-        public DataRectTransform(DataRectTransform other)
+        public DataRectTransform(DataRectTransform other) : base(other)
         {
             rectTran = other.rectTran;
 
@@ -151,6 +151,7 @@ namespace RalvoRo.VLabPlayerViewPad.Common.StateChange
         /// </summary>
         public override void Apply()
         {
+            base.Apply();
             if (rectTran != null)
             {
                 rectTran.anchorMin = anchorMin;
@@ -161,7 +162,7 @@ namespace RalvoRo.VLabPlayerViewPad.Common.StateChange
                 rectTran.sizeDelta = sizeDelta;
                 rectTran.pivot = pivot;
 
-                rectTran.rotation = Quaternion.Euler(rotation);
+                rectTran.localRotation = Quaternion.Euler(rotation);
                 rectTran.localScale = scale;
             }
         }

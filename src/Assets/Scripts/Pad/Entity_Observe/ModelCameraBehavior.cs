@@ -74,11 +74,11 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
         {
             if (_moveTwe != null)
             {
-                _moveTwe.Kill();
+                _moveTwe.Kill(true);
             }
             if (_rotTwe != null)
             {
-                _rotTwe.Kill();
+                _rotTwe.Kill(true);
             }
             _modelCam.transform.position = _originPos;
             _modelCam.transform.rotation = _originRot;

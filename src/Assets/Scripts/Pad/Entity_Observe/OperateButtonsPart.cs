@@ -186,7 +186,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
             }
             else
             {
-                _uiBtnSign.gameObject.SetActive(!HideLabelOnEnterInterior());
+                _uiBtnSign.gameObject.SetActive(_baseBtnsMode.HasLabel && !HideLabelOnEnterInterior());
             }
 
             _btnLocalTxt.text = _inLocalObservation ? CommonUIUtil.GetStringByID("Multi_CU_OMW_ExitObserve"):

@@ -145,6 +145,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
                 onDrag = true;
                 axisX = -Input.GetAxis("Mouse X");
                 axisY = Input.GetAxis("Mouse Y");
+                dz = 0;
             }
             else
             {
@@ -295,8 +296,8 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
 
         public void SetDefaultView()
         {
-            euler = new Vector3(euler.x, targetOrgRot.eulerAngles.y, 0);
-            targetRot = Quaternion.Euler(euler.y, euler.x, 0);
+            euler = new Vector3(targetOrgRot.eulerAngles.x, targetOrgRot.eulerAngles.y, 0);
+            targetRot = Quaternion.Euler(euler.x, euler.y, 0);
             targetScale = originScale;
         }
 

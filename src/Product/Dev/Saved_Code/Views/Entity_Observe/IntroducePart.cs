@@ -85,6 +85,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
                 return;
             }
             obj.gameObject.SetActive(false);
+            GameObject.Destroy(obj);
         }
 
         private void HideAll()
