@@ -46,13 +46,11 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
         {
             if (!_hasShowSign)
             {
-                var content = CommonUIUtil.GetStringByID("Multi_CU_ShowTag");
-                _uiBtnSignText.text = content;
+                _uiBtnSignText.text = CommonUIUtil.GetStringByID("Multi_CU_ShowTag");
             }
             else
             {
-                var content = CommonUIUtil.GetStringByID("Multi_CU_HideTag");
-                _uiBtnSignText.text = content;
+                _uiBtnSignText.text = CommonUIUtil.GetStringByID("Multi_CU_HideTag");
             }
         }
 
