@@ -56,8 +56,7 @@ namespace RalvoRo.VLabPlayerViewPad
             {
                 _postName.gameObject.SetActive(true);
                 _postName.text = _PostName;
-                  var _length=_postName.preferredWidth;
-                _postName.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal,_length+10);
+                _postName.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal,_postName.preferredWidth+10);
             }
         }
 

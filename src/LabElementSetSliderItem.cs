@@ -65,8 +65,7 @@ namespace RalvoRo.VLabPlayerViewPad
 
             if (VLabUIAssit.Instance.IsArabic)
             {
-                Vector3 pos = new Vector3(108 - (value - vm.FloatMinValue) / (vm.FloatMaxValue - vm.FloatMinValue) * 216, labelObjRect.localPosition.y, labelObjRect.localPosition.z);
-                labelObjRect.localPosition = pos;
+                labelObjRect.localPosition = new Vector3(108 - (value - vm.FloatMinValue) / (vm.FloatMaxValue - vm.FloatMinValue) * 216, labelObjRect.localPosition.y, labelObjRect.localPosition.z);
             }
             else
             {
