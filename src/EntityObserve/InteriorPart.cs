@@ -279,8 +279,8 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
             }
             else
             {
-                var d = new EquipIntroContentData("", "", CommonUIUtil.Translate(vm.Introduce));
-                UpdateIntroduceText?.Invoke(new List<EquipIntroContentData> { d});
+                var content = new EquipIntroContentData("", "", CommonUIUtil.Translate(vm.Introduce));
+                UpdateIntroduceText?.Invoke(new List<EquipIntroContentData> { content});
             }
             selectedIndex = vm.Index;
             if (selectedIndex > lastIndex)
