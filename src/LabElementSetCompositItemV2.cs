@@ -232,16 +232,16 @@ namespace RalvoRo.VLabPlayerViewPad
             int rowheight = 1;
             if (isNum)
             {
-                rowheight = count / 4;
-                if (count % 4 != 0)
+                rowheight = count / numCellCount;
+                if (count % numCellCount != 0)
                 {
                     rowheight++;
                 }
             }
             else
             {
-                rowheight = count / 3;
-                if (count % 3 != 0)
+                rowheight = count / strCellCount;
+                if (count % strCellCount != 0)
                 {
                     rowheight++;
                 }
