@@ -135,33 +135,33 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
             _structureSign.gameObject.SetActive(false);
             _microSign.gameObject.SetActive(false);
 
-            int showCnt = 0;
-            showCnt |= (int)EModeSignType.ModelSign;
+            int shownSignMask = 0;
+            shownSignMask |= (int)EModeSignType.ModelSign;
             _modelSign.gameObject.SetActive(true);
 
             if (vm.hasStructureData)
             {
-                showCnt |= (int)EModeSignType.StructureSign;
+                shownSignMask |= (int)EModeSignType.StructureSign;
                 _structureSign.gameObject.SetActive(true);
             }
             if (vm.HasMicroData)
             {
-                showCnt |= (int)EModeSignType.MicroSign;
+                shownSignMask |= (int)EModeSignType.MicroSign;
                 _microSign.gameObject.SetActive(true);
             }
             if (vm.HasPictureData)
             {
-                showCnt |= (int)EModeSignType.PhotoSign;
+                shownSignMask |= (int)EModeSignType.PhotoSign;
                 _picSign.gameObject.SetActive(true);
             }
 
             if (vm.HasVideoData)
             {
-                showCnt |= (int)EModeSignType.VideoSign;
+                shownSignMask |= (int)EModeSignType.VideoSign;
                 _videoSign.gameObject.SetActive(true);
             }
 
-            int sign = showCnt;
+            int sign = shownSignMask;
             int count = 0;
 
             while (sign > 0)
