@@ -127,7 +127,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
                 modelTransform.Rotate(modelCam.transform.up * axisX * speed, Space.World);
                 modelTransform.Rotate(modelCam.transform.right * axisY * speed, Space.World);
                 targetRot = modelTransform.localRotation;
-                if (Rigid() > 0)
+                if (DragSpeed() > 0)
                 {
                     StartCoroutine(SendLabelLineUpdateMsg());
                 }
@@ -267,8 +267,8 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
                     StartCoroutine(SendLabelLineUpdataEnd());
                 }
             }
-            var dotValue2 = Quaternion.Dot(modelTransform.localRotation, targetOrgRot);
-            var isOrgView = Mathf.Approximately(dotValue2, 1) || Mathf.Approximately(dotValue2, -1);
+            var orgDotValue = Quaternion.Dot(modelTransform.localRotation, targetOrgRot);
+            var isOrgView = Mathf.Approximately(orgDotValue, 1) || Mathf.Approximately(orgDotValue, -1);
             if (isOrgView)
             {
                 if (modelTransform.localScale.Equals(originScale))
@@ -322,7 +322,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
             targetScale = localObScale;
         }
 
-        private float Rigid()
+        private float DragSpeed()
         {
             if (onDrag)
                 tempSpeed = speed;
