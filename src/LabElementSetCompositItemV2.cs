@@ -229,24 +229,24 @@ namespace RalvoRo.VLabPlayerViewPad
 
         public void SetHeight(int count)
         {
-            int rowheight = 1;
+            int rowCount = 1;
             if (isNum)
             {
-                rowheight = count / numCellCount;
+                rowCount = count / numCellCount;
                 if (count % numCellCount != 0)
                 {
-                    rowheight++;
+                    rowCount++;
                 }
             }
             else
             {
-                rowheight = count / strCellCount;
+                rowCount = count / strCellCount;
                 if (count % strCellCount != 0)
                 {
-                    rowheight++;
+                    rowCount++;
                 }
             }
-            float height = rowheight * 35 + 32;
+            float height = rowCount * 35 + 32;
             RectTransform rect = transform.GetComponent<RectTransform>();
             rect.sizeDelta = new Vector2(rect.sizeDelta.x, height);
         }
@@ -265,13 +265,13 @@ namespace RalvoRo.VLabPlayerViewPad
                 }
             }
             gridLayoutGroup.CompactConstraintCount = numCellCount;
-            int initval = 0;
+            int initIndex = 0;
             for (int i = 0; i < count; i++)
             {
                 string val = values[i];
                 if (vm.CompositeRadioDisplayValue(index).Equals(values[i]))
                 {
-                    initval = i;
+                    initIndex = i;
                 }
 
                 TogEvent togevent = null;
@@ -298,8 +298,8 @@ namespace RalvoRo.VLabPlayerViewPad
                 togevent.text.color = norcolor;
                 togevent.callback = new object[] { i };
             }
-            numtogs[initval].tog.isOn = true;
-            numtogs[initval].text.color = clickcolor;
+            numtogs[initIndex].tog.isOn = true;
+            numtogs[initIndex].text.color = clickcolor;
         }
 
         public void strTogFunc(int count, string[] values, int index)
@@ -316,13 +316,13 @@ namespace RalvoRo.VLabPlayerViewPad
                 }
             }
             gridLayoutGroup.CompactConstraintCount = strCellCount;
-            int initval = 0;
+            int initIndex = 0;
             for (int i = 0; i < count; i++)
             {
                 string val = values[i];
                 if (vm.CompositeRadioDisplayValue(index).Equals(values[i]))
                 {
-                    initval = i;
+                    initIndex = i;
                 }
 
                 TogEvent togevent = null;
@@ -349,8 +349,8 @@ namespace RalvoRo.VLabPlayerViewPad
                 togevent.text.color = norcolor;
                 togevent.callback = new object[] { i };
             }
-            strtogs[initval].tog.isOn = true;
-            strtogs[initval].text.color = clickcolor;
+            strtogs[initIndex].tog.isOn = true;
+            strtogs[initIndex].text.color = clickcolor;
         }
 
         public void OnTogClick(object[] objs, bool value)
@@ -387,21 +387,21 @@ namespace RalvoRo.VLabPlayerViewPad
         }
 
         bool isNum = true;
-        private void OnEnumValueChange(int value)
+        private void OnEnumValueChange(int index)
         {
-            string tar = "";
+            string selectedValue = "";
             if (isNum)
             {
-                tar = numtogs[value].des;
+                selectedValue = numtogs[index].des;
             }
             else
             {
-                tar = strtogs[value].des;
+                selectedValue = strtogs[index].des;
             }
-            SetValue(new string[] { string.Empty, vm.ParaKey, vm.CompositeParaKey(1), tar });
+            SetValue(new string[] { string.Empty, vm.ParaKey, vm.CompositeParaKey(1), selectedValue });
             if (vm.CompositeDisplayValueLength == 2 && vm.CompositeIsDropDownBox(1))
             {
-                vm.SetCompositeRadioDisplayValue(1, tar);
+                vm.SetCompositeRadioDisplayValue(1, selectedValue);
             }
         }
         public float Width {

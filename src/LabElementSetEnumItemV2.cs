@@ -120,13 +120,13 @@ namespace RalvoRo.VLabPlayerViewPad
                     numtogs[i].gameObject.SetActive(false);
                 }
             }
-            int initval = 0;
+            int initIndex = 0;
             for (int i = 0; i < count; i++)
             {
                 string val = values[i];
                 if (vm.RadioDisplayValue.Equals(values[i]))
                 {
-                    initval = i;
+                    initIndex = i;
                 }
 
                 TogEvent togevent = null;
@@ -152,8 +152,8 @@ namespace RalvoRo.VLabPlayerViewPad
                 togevent.text.color = norcolor;
                 togevent.callback = new object[] { i };
             }
-            numtogs[initval].tog.isOn = true;
-            numtogs[initval].text.color = clickcolor;
+            numtogs[initIndex].tog.isOn = true;
+            numtogs[initIndex].text.color = clickcolor;
         }
 
         public void SetTogWight(TogEvent tog)
@@ -188,13 +188,13 @@ namespace RalvoRo.VLabPlayerViewPad
                     strtogs[i].gameObject.SetActive(false);
                 }
             }
-            int initval = 0;
+            int initIndex = 0;
             for (int i = 0; i < count; i++)
             {
                 string val = values[i];
                 if (vm.RadioDisplayValue.Equals(values[i]))
                 {
-                    initval = i;
+                    initIndex = i;
                 }
                 TogEvent togevent = null;
                 if (i >= strtogs.Count)
@@ -219,8 +219,8 @@ namespace RalvoRo.VLabPlayerViewPad
                 togevent.text.color = norcolor;
                 togevent.callback = new object[] { i };
             }
-            strtogs[initval].tog.isOn = true;
-            strtogs[initval].text.color = clickcolor;
+            strtogs[initIndex].tog.isOn = true;
+            strtogs[initIndex].text.color = clickcolor;
         }
 
         public void OnTogClick(object[] objs, bool value)
@@ -256,23 +256,23 @@ namespace RalvoRo.VLabPlayerViewPad
         }
 
         bool isNum = true;
-        private void OnValueChange(int value)
+        private void OnValueChange(int index)
         {
-            string tar = "";
+            string selectedValue = "";
             if (vm.IsRadioValuePara)
             {
                 if (isNum)
                 {
-                    tar = numtogs[value].des;
+                    selectedValue = numtogs[index].des;
                 }
                 else
                 {
-                    tar = strtogs[value].des;
+                    selectedValue = strtogs[index].des;
                 }
-                vm.RadioDisplayValue = tar;
+                vm.RadioDisplayValue = selectedValue;
             }
 
-            SetValue(new string[] { string.Empty, vm.ParaKey, tar });
+            SetValue(new string[] { string.Empty, vm.ParaKey, selectedValue });
         }
 
         private Dictionary<string, System.Reflection.FieldInfo> _Display2EnumNames = new Dictionary<string, System.Reflection.FieldInfo>();
