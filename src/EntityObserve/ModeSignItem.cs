@@ -44,10 +44,10 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
             _unSelectText.text = content;
         }
 
-        public void Select(bool b)
+        public void Select(bool isSelected)
         {
-            _unSelectNode.SetActive(!b);
-            _selectNode.SetActive(b);
+            _unSelectNode.SetActive(!isSelected);
+            _selectNode.SetActive(isSelected);
         }
     }
 
