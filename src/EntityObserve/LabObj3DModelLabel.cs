@@ -264,9 +264,9 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
 
         bool DrawLine(string guid, LineRenderer line, string path, RectTransform lineDot, out Vector2 endPos)
         {
-            var pairVm = modelLabelVM.DictModels[guid];
+            var modelTrans = modelLabelVM.DictModels[guid];
 
-            Transform mountPoint = pairVm.Find(path);
+            Transform mountPoint = modelTrans.Find(path);
 
             if (mountPoint == null)
             {
@@ -276,14 +276,14 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
             }
 
 
-            var _centerTf = mountPoint.transform.position;
-            Vector2 screenPoint = modelLabelVM.ModelCam.WorldToScreenPoint(_centerTf);
+            var centerPos = mountPoint.transform.position;
+            Vector2 screenPoint = modelLabelVM.ModelCam.WorldToScreenPoint(centerPos);
             Vector2 anchorPos = Vector2.zero;
 
             RectTransformUtility.ScreenPointToLocalPointInRectangle((labItemParent) as RectTransform, screenPoint,
                 modelLabelVM.UICam, out anchorPos);
 
-            Vector3 start = line.transform.InverseTransformPoint(_centerTf);
+            Vector3 start = line.transform.InverseTransformPoint(centerPos);
             line.SetPosition(0, start);
 
             LabelQuadrant quadrant = CaculateStartPosQuadrant(anchorPos);
@@ -351,13 +351,13 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
                         continue;
                     }
 
-                    var _centerTf = trans.transform.position;
-                    Vector2 screenPoint = modelLabelVM.ModelCam.WorldToScreenPoint(_centerTf);
+                    var centerPos = trans.transform.position;
+                    Vector2 screenPoint = modelLabelVM.ModelCam.WorldToScreenPoint(centerPos);
                     Vector2 anchorPos = Vector2.zero;
 
                     RectTransformUtility.ScreenPointToLocalPointInRectangle((labItemParent) as RectTransform, screenPoint, modelLabelVM.UICam, out anchorPos);
 
-                    Vector3 start = kvp.Value.line.transform.InverseTransformPoint(_centerTf);
+                    Vector3 start = kvp.Value.line.transform.InverseTransformPoint(centerPos);
                     kvp.Value.line.SetPosition(0, start);
                     kvp.Value.lineDot.anchoredPosition = anchorPos;
 
@@ -381,9 +381,9 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
 
         void SetLineEndPosition(LineRenderer line,Vector3 labelPos)
         {
-            var floorPos = modelLabelVM.UICam.WorldToScreenPoint(labelPos);
+            var screenPos = modelLabelVM.UICam.WorldToScreenPoint(labelPos);
 
-            var uiCam2mdCam = modelLabelVM.UICam.ScreenToViewportPoint(floorPos);
+            var uiCam2mdCam = modelLabelVM.UICam.ScreenToViewportPoint(screenPos);
 
             Vector3 worldPos = modelLabelVM.ModelCam.ViewportToWorldPoint(uiCam2mdCam);
 
