@@ -19,7 +19,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
         const int                                       minWidth = 108;
         Color                                           selectedTxtColor;
         System.Action<EquipLocalObservationItemVM>      OnToggleSelectedCallBack;
-        bool                                            valueChange;
+        bool                                            lastValue;
 
         public void Init(EquipLocalObservationItemVM vm, System.Action<EquipLocalObservationItemVM> callBack)
         {
@@ -63,7 +63,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
 
         void OnTogValueChange(bool value)
         {
-            if (valueChange == value) { return; }
+            if (lastValue == value) { return; }
 
             if (value)
             {
@@ -75,7 +75,7 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
             {
                 btnTxt.color = Color.white;
             }
-            valueChange = value;
+            lastValue = value;
         }
 
         private void OnDisable() { tog.isOn = false; }
