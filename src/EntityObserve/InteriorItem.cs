@@ -97,9 +97,9 @@ namespace RalvoRo.VLabPlayerViewPad.EntityObserve
             tog.isOn = true;
         }
 
-        private void OnTogValueChange(bool result)
+        private void OnTogValueChange(bool isOn)
         {
-            if (result)
+            if (isOn)
             {
                 Color color;
                 if (ColorUtility.TryParseHtmlString("#3c3c3c", out color))
