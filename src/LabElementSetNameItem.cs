@@ -68,12 +68,12 @@ namespace RalvoRo.VLabPlayerViewPad
             string result = "";
             if (originContent.Contains(":"))
             {
-                string[] str = originContent.Split(':');
-                for (int i = str.Length - 1; i > 0; i--)
+                string[] parts = originContent.Split(':');
+                for (int i = parts.Length - 1; i > 0; i--)
                 {
-                    result += str[i] + ":";
+                    result += parts[i] + ":";
                 }
-                result += str[0];
+                result += parts[0];
                 return result;
             }
             return originContent;

@@ -79,10 +79,10 @@ namespace RalvoRo.VLabPlayerViewPad
                 _slider.enabled = vm.IsEditor;
                 if (_slider.handleRect != null)
                 {
-                    Button targetImage = _slider.handleRect.GetComponent<Button>();
-                    if (targetImage != null)
+                    Button handleButton = _slider.handleRect.GetComponent<Button>();
+                    if (handleButton != null)
                     {
-                        targetImage.interactable = vm.IsEditor;
+                        handleButton.interactable = vm.IsEditor;
                     }
                 }
             }
