@@ -125,7 +125,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
 
         public bool CanResetTimeControl()
         {
-            if (m_ctrlState != 0)
+            if (m_ctrlState != CtrlState.Invalid)
             {
                 return m_ctrlState != CtrlState.End;
             }
@@ -135,7 +135,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
         protected override void Setlanguage()
         {
             base.Setlanguage();
-            if (m_ctrlState != 0)
+            if (m_ctrlState != CtrlState.Invalid)
             {
                 for (int i = 0; i < m_points.Count; i++)
                 {
@@ -169,7 +169,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
 
         public void ResetTimeControl()
         {
-            if (m_ctrlState != 0 && m_ctrlState != CtrlState.End)
+            if (m_ctrlState != CtrlState.Invalid && m_ctrlState != CtrlState.End)
             {
                 SetCtrlState(CtrlState.End);
             }
@@ -510,7 +510,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
 
         public void OnFixedUpdateState()
         {
-            if (m_ctrlState != 0)
+            if (m_ctrlState != CtrlState.Invalid)
             {
                 float num = CalcTotalTime();
                 if (num >= m_endTime && m_ctrlState != CtrlState.End)
