@@ -99,20 +99,20 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
 
         private void InitUIs()
         {
-            string text = "MainBG";
-            m_txtTitle = base.transform.Find(text + "/Title").GetComponent<Text>();
-            m_speedImg = base.transform.Find(text + "/Title/Arrow").GetComponent<Image>();
-            m_speedImgAnim = base.transform.Find(text + "/Title/Arrow").GetComponent<Animator>();
-            string text2 = text + "/Progress";
-            Transform transform = base.transform.Find(text2 + "/Button");
-            m_btnStart = transform.GetComponent<Button>();
-            m_btnStartAnim = transform.GetComponent<Animator>();
-            m_btnStartText = transform.Find("Text").GetComponent<Text>();
-            m_btnState = base.transform.Find(text2 + "/ButtonState").GetComponent<UIState_Change>();
-            string text3 = text2 + "/Bar";
-            m_progressBar = base.transform.Find(text3 + "/Bar_BG/Bar_FG").GetComponent<Image>();
-            m_endPoint = base.transform.Find(text3 + "/EndPoint").gameObject.AddComponent<ControlPoint>();
-            ControlPoint item = base.transform.Find(text3 + "/Point").gameObject.AddComponent<ControlPoint>();
+            string mainBGPath = "MainBG";
+            m_txtTitle = base.transform.Find(mainBGPath + "/Title").GetComponent<Text>();
+            m_speedImg = base.transform.Find(mainBGPath + "/Title/Arrow").GetComponent<Image>();
+            m_speedImgAnim = base.transform.Find(mainBGPath + "/Title/Arrow").GetComponent<Animator>();
+            string progressPath = mainBGPath + "/Progress";
+            Transform btnStartTransform = base.transform.Find(progressPath + "/Button");
+            m_btnStart = btnStartTransform.GetComponent<Button>();
+            m_btnStartAnim = btnStartTransform.GetComponent<Animator>();
+            m_btnStartText = btnStartTransform.Find("Text").GetComponent<Text>();
+            m_btnState = base.transform.Find(progressPath + "/ButtonState").GetComponent<UIState_Change>();
+            string barPath = progressPath + "/Bar";
+            m_progressBar = base.transform.Find(barPath + "/Bar_BG/Bar_FG").GetComponent<Image>();
+            m_endPoint = base.transform.Find(barPath + "/EndPoint").gameObject.AddComponent<ControlPoint>();
+            ControlPoint item = base.transform.Find(barPath + "/Point").gameObject.AddComponent<ControlPoint>();
             m_points.Add(item);
         }
 
@@ -224,7 +224,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
             {
                 return;
             }
-            bool flag = m_ctrlState != CtrlState.Stop;
+            bool needStop = m_ctrlState != CtrlState.Stop;
             m_ctrlState = state;
             switch (state)
             {
@@ -236,7 +236,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
                     StopTimeControl();
                     break;
                 case CtrlState.End:
-                    TimeControlEnd(flag);
+                    TimeControlEnd(needStop);
                     break;
                 default:
                     return;
@@ -270,10 +270,10 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
             float curTime = GetCurTime();
             if (!Mathf.Approximately(m_startTime, 0f))
             {
-                float num = curTime - m_startTime;
+                float elapsed = curTime - m_startTime;
                 float speed = m_viewModel.GetSpeed();
-                num *= speed;
-                m_passdTime += num;
+                elapsed *= speed;
+                m_passdTime += elapsed;
             }
             m_startTime = curTime;
             m_viewModel.SetSpeedRate(1f);
@@ -440,7 +440,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
         private void InitWatchPoints()
         {
             InitWatchPointData();
-            bool flag = m_watchPoints.Count > 0;
+            bool showTime = m_watchPoints.Count > 0;
             if (m_points.Count < m_watchPoints.Count)
             {
                 AddPoint(m_watchPoints.Count - m_points.Count);
@@ -451,7 +451,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
                 float watchPointTime = m_watchPoints[i].WatchPointTime;
                 ControlPoint controlPoint = m_points[i];
                 int pointPos = CalcPointPos(watchPointTime - interval * 0.5f);
-                controlPoint.InitTime(watchPointTime, interval, flag);
+                controlPoint.InitTime(watchPointTime, interval, showTime);
                 controlPoint.SetPointPos(pointPos);
                 controlPoint.SetActive(active: true);
             }
@@ -460,9 +460,9 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
                 m_points[j].SetActive(active: false);
             }
             float endTime = m_endTime;
-            int pointPos2 = CalcPointPos(endTime - interval * 0.5f);
-            m_endPoint.InitTime(endTime, interval, flag);
-            m_endPoint.SetPointPos(pointPos2);
+            int endPointPos = CalcPointPos(endTime - interval * 0.5f);
+            m_endPoint.InitTime(endTime, interval, showTime);
+            m_endPoint.SetPointPos(endPointPos);
             m_endPoint.SetActive(active: true);
         }
 
@@ -483,25 +483,25 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
             ControlPoint controlPoint = m_points[0];
             for (int i = 0; i < count; i++)
             {
-                ControlPoint component = UnityEngine.Object.Instantiate(controlPoint).GetComponent<ControlPoint>();
-                component.transform.SetParent(controlPoint.transform.parent);
-                component.transform.SetAsLastSibling();
-                component.transform.localPosition = controlPoint.transform.localPosition;
-                component.transform.localRotation = controlPoint.transform.localRotation;
-                component.transform.localScale = controlPoint.transform.localScale;
-                component.SetActive(active: false);
-                m_points.Add(component);
+                ControlPoint newPoint = UnityEngine.Object.Instantiate(controlPoint).GetComponent<ControlPoint>();
+                newPoint.transform.SetParent(controlPoint.transform.parent);
+                newPoint.transform.SetAsLastSibling();
+                newPoint.transform.localPosition = controlPoint.transform.localPosition;
+                newPoint.transform.localRotation = controlPoint.transform.localRotation;
+                newPoint.transform.localScale = controlPoint.transform.localScale;
+                newPoint.SetActive(active: false);
+                m_points.Add(newPoint);
             }
         }
 
         private int CalcPointPos(float point_time)
         {
-            int num = Mathf.RoundToInt(point_time / m_endTime * (float)m_totalLength);
+            int pos = Mathf.RoundToInt(point_time / m_endTime * (float)m_totalLength);
             if (m_reversePos)
             {
-                num = -num;
+                pos = -pos;
             }
-            return num;
+            return pos;
         }
 
         public void UpdateState()
@@ -512,16 +512,16 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
         {
             if (m_ctrlState != CtrlState.Invalid)
             {
-                float num = CalcTotalTime();
-                if (num >= m_endTime && m_ctrlState != CtrlState.End)
+                float totalTime = CalcTotalTime();
+                if (totalTime >= m_endTime && m_ctrlState != CtrlState.End)
                 {
                     SetCtrlState(CtrlState.End);
                 }
                 if (m_ctrlState != CtrlState.End)
                 {
-                    CheckWatchPoint(num);
+                    CheckWatchPoint(totalTime);
                 }
-                UpdateTime(num);
+                UpdateTime(totalTime);
             }
         }
 
@@ -538,13 +538,13 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
 
         private float CalcTotalTime()
         {
-            float num = GetCurTime() - m_startTime;
+            float elapsed = GetCurTime() - m_startTime;
             if (m_ctrlState == CtrlState.SpeedUp || m_ctrlState == CtrlState.SpeedDown)
             {
                 float speed = m_viewModel.GetSpeed();
-                num *= speed;
+                elapsed *= speed;
             }
-            return m_passdTime + num;
+            return m_passdTime + elapsed;
         }
 
         private void CheckWatchPoint(float totalTime)
