@@ -112,8 +112,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
             string barPath = progressPath + "/Bar";
             m_progressBar = base.transform.Find(barPath + "/Bar_BG/Bar_FG").GetComponent<Image>();
             m_endPoint = base.transform.Find(barPath + "/EndPoint").gameObject.AddComponent<ControlPoint>();
-            ControlPoint item = base.transform.Find(barPath + "/Point").gameObject.AddComponent<ControlPoint>();
-            m_points.Add(item);
+            m_points.Add(base.transform.Find(barPath + "/Point").gameObject.AddComponent<ControlPoint>());
         }
 
         protected override void OnClose()
@@ -248,8 +247,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
             float curTime = GetCurTime();
             if (!Mathf.Approximately(m_startTime, 0f))
             {
-                float num = curTime - m_startTime;
-                m_passdTime += num;
+                m_passdTime += curTime - m_startTime;
             }
             m_startTime = curTime;
             m_viewModel.SetSpeedRate(m_viewModel.GetSpeed());
@@ -271,8 +269,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
             if (!Mathf.Approximately(m_startTime, 0f))
             {
                 float elapsed = curTime - m_startTime;
-                float speed = m_viewModel.GetSpeed();
-                elapsed *= speed;
+                elapsed *= m_viewModel.GetSpeed();
                 m_passdTime += elapsed;
             }
             m_startTime = curTime;
@@ -541,8 +538,7 @@ namespace RalvoRo.VLabPlayerViewPad.TimeControlWnd.CyclicalTime
             float elapsed = GetCurTime() - m_startTime;
             if (m_ctrlState == CtrlState.SpeedUp || m_ctrlState == CtrlState.SpeedDown)
             {
-                float speed = m_viewModel.GetSpeed();
-                elapsed *= speed;
+                elapsed *= m_viewModel.GetSpeed();
             }
             return m_passdTime + elapsed;
         }
