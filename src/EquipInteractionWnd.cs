@@ -425,8 +425,7 @@ namespace RalvoRo.VLabPlayerViewPad
         {
             if (labObjClickViewModel.LineNodeDataLength > 0)
             {
-                string pStr = GetStringByID("Multi_CU_Equip_BreakConnection");
-                AddSpecialItem(pStr, true, labObjClickViewModel.BreakLineLinksCallback);
+                AddSpecialItem(GetStringByID("Multi_CU_Equip_BreakConnection"), true, labObjClickViewModel.BreakLineLinksCallback);
 
                 AddLineBreak();
             }
@@ -514,8 +513,7 @@ namespace RalvoRo.VLabPlayerViewPad
             {
                 return;
             }
-            string pStr = GetStringByID("Multi_CU_XiuFu");
-            AddSpecialItem(pStr, true, labObjClickViewModel.ClickFixButton);
+            AddSpecialItem(GetStringByID("Multi_CU_XiuFu"), true, labObjClickViewModel.ClickFixButton);
         }        
     }
 }

@@ -58,8 +58,7 @@ namespace RalvoRo.VLabPlayerViewPad
 
             string objName = LabObjClickViewModelUtils.GetLabObjectName(viewModel, paras);
             const int MaxCharCount = 10;
-            string sText = LabObjClickViewModelUtils.SplitLabObjectName(objName, MaxCharCount);
-            ObjName.text = sText;
+            ObjName.text = LabObjClickViewModelUtils.SplitLabObjectName(objName, MaxCharCount);
 
             LabObjClickItemIntroduce.gameObject.SetActive(viewModel.IsShowIntroduceBtn);
         }
