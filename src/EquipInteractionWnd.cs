@@ -481,10 +481,10 @@ namespace RalvoRo.VLabPlayerViewPad
             List<string> IDList = new List<string>();
             for (int i = labObjClickViewModel.LineNodeDataLength - 1; i >= 0; i--)
             {
-                var data = labObjClickViewModel.LineNodeDataID(i);
-                if (!IDList.Contains(data))
+                var nodeId = labObjClickViewModel.LineNodeDataID(i);
+                if (!IDList.Contains(nodeId))
                 {
-                    IDList.Add(data);
+                    IDList.Add(nodeId);
 
                     var item = labObjClickViewModel.InitBreakItem(i, transform);
                     if (item != null)
