@@ -36,15 +36,15 @@ namespace RalvoRo.VLabPlayerViewPad
                         {
                             if (valuePara.ParaKey.Equals("DrugBack"))
                             {
-                                string temp = (valuePara as InputValuePara).DisplayValue;
-                                if (string.IsNullOrEmpty(temp))
+                                string drugBack = (valuePara as InputValuePara).DisplayValue;
+                                if (string.IsNullOrEmpty(drugBack))
                                 {
                                     defaultText = equipObject.EquipData.EquipRename;
                                     key = defaultText;
                                 }
                                 else
                                 {
-                                    defaultText = equipObject.EquipData.EquipRename.Replace(temp, string.Empty);
+                                    defaultText = equipObject.EquipData.EquipRename.Replace(drugBack, string.Empty);
                                     key = defaultText;
                                 }
                             }
@@ -56,15 +56,15 @@ namespace RalvoRo.VLabPlayerViewPad
                         {
                             if (valuePara.ParaKey.Equals("DrugBack"))
                             {
-                                string temp = (valuePara as InputValuePara).DisplayValue;
-                                if (string.IsNullOrEmpty(temp))
+                                string drugBack = (valuePara as InputValuePara).DisplayValue;
+                                if (string.IsNullOrEmpty(drugBack))
                                 {
                                     defaultText = equipObject.EquipData.EquipCombinaName;
                                     key = defaultText;
                                 }
                                 else
                                 {
-                                    defaultText = equipObject.EquipData.EquipCombinaName.Replace(temp, string.Empty);
+                                    defaultText = equipObject.EquipData.EquipCombinaName.Replace(drugBack, string.Empty);
                                     key = defaultText;
                                 }
                             }
