@@ -27,13 +27,13 @@ namespace RalvoRo.VLabPlayerViewPad
 
         public static UIEventExtend Get(GameObject go)
         {
-            UIEventExtend panel = go.GetComponent<UIEventExtend>();
-            if (panel == null)
+            UIEventExtend eventExtend = go.GetComponent<UIEventExtend>();
+            if (eventExtend == null)
             {
-                panel = go.AddComponent<UIEventExtend>();
+                eventExtend = go.AddComponent<UIEventExtend>();
             }
 
-            return panel;
+            return eventExtend;
         }
 
         public void OnPointerClick(PointerEventData eventData)
